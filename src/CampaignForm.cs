@@ -22,7 +22,7 @@ public sealed class CampaignForm : Form
     };
     readonly Label _counter = new() { AutoSize = true, ForeColor = SystemColors.GrayText, Padding = new Padding(0, 2, 0, 6) };
     readonly ComboBox _show = new() { DropDownStyle = ComboBoxStyle.DropDownList, Width = 150 };
-    readonly TextBox _search = new() { Width = 200, PlaceholderText = L.T("number or name") };
+    readonly TextBox _search = new() { Width = 200, AccessibleDescription = L.T("number or name") };
     readonly ListView _list = new()
     {
         View = View.Details, FullRowSelect = true, HideSelection = false, Dock = DockStyle.Fill, BorderStyle = BorderStyle.None,
@@ -86,7 +86,7 @@ public sealed class CampaignForm : Form
         Shown += async (_, _) => await Reload();
         FormClosed += (_, _) => _timer.Dispose();
         _title.ForeColor = Theme.Accent;
-        Theme.Apply(this, DeviceDpi);
+        Theme.Apply(this, (int)CurrentAutoScaleDimensions.Width);
     }
 
     async Task Reload()

@@ -17,6 +17,10 @@ public sealed class ClientSettings
         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SmsMarketer");
     static string FilePath => Path.Combine(Folder, "client.json");
 
+    /// <summary>The settings that <see cref="Save"/> wrote, or the defaults when there are none.</summary>
+    public static ClientSettings Load() =>
+        File.Exists(FilePath) ? JsonSerializer.Deserialize<ClientSettings>(File.ReadAllText(FilePath)) ?? new() : new();
+
     public void Save()
     {
         Directory.CreateDirectory(Folder);

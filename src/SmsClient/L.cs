@@ -48,7 +48,7 @@ public static class L
     public static string Category(string value)
     {
         if (!Greek) return value;
-        return string.Join(", ", value.Split(',', System.StringSplitOptions.TrimEntries)
+        return string.Join(", ", value.Split(',').Select(p => p.Trim())
             .Select(p => Categories.FirstOrDefault(c => c.en == p).gr ?? p));
     }
 
