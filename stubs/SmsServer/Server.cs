@@ -268,9 +268,9 @@ public sealed class Server : IDisposable
         return new ImportResult(rows.Count, found.Count, inserted, updated, deactivated, "");
     }
 
-    /// <summary>The rows of one of the ERP's files, below its header.</summary>
-    List<string[]> Csv(string file) => File.ReadAllLines(Path.Combine(_s.ErpFolder, file)).Skip(1)
-        .Where(l => l.Trim().Length > 0).Select(l => l.Split(';')).ToList();
+    /// <summary>The rows of one of the ERP's files, below its comment lines (#) and its header.</summary>
+    List<string[]> Csv(string file) => File.ReadAllLines(Path.Combine(_s.ErpFolder, file))
+        .Where(l => l.Trim().Length > 0 && l[0] != '#').Skip(1).Select(l => l.Split(';')).ToList();
 
     // ---- groups --------------------------------------------------------------
 
