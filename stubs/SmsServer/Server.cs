@@ -76,9 +76,14 @@ public sealed class Server : IDisposable
         _gateway.Change(pace, pace);
         new Thread(() =>
         {
-            while (_listener.IsListening)
-                try { Serve(_listener.GetContext()); }
-                catch (Exception) { /* stopped, or the client went away */ }
+            while (true)
+            {
+                HttpListenerContext ctx;
+                try { ctx = _listener.GetContext(); }
+                catch (Exception) { return; } // stopped
+                try { Serve(ctx); }
+                catch (Exception) { /* the client went away */ }
+            }
         }) { IsBackground = true }.Start();
     }
 
