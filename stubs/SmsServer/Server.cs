@@ -139,7 +139,7 @@ public sealed class Server : IDisposable
             "GET api/messages" => _queue.Where(o => o.Ver > long.Parse(q["afterVer"] ?? "0")).OrderBy(o => o.Ver)
                 .Select(o => new Message(o.Id, o.Ver, o.Ts, "out", o.Number, o.Name, o.Text, o.Status, o.CampaignId, "",
                     FindCampaign(o.CampaignId).CreatedBy)).ToList(),
-            "POST api/contacts/search" => Matching(b.F ?? new()) switch { var all => new ContactPage(all.Count, all.Take(b.Limit).ToList()) },
+            "POST api/contacts/search" => Search(b.F ?? new(), b.Limit),
             "GET api/contacts/facets" => ContactFields.ToDictionary(f => f.Name, f => Count(_contacts, f.Get, c => c.Number)),
             "GET api/purchases/facets" => SaleFields.ToDictionary(f => f.Name,
                 f => Count(_sales.Where(s => s.Tree.StartsWith(q["tree"] ?? "")), f.Get, s => s.Customer)),
@@ -170,6 +170,12 @@ public sealed class Server : IDisposable
     }
 
     // ---- contacts ------------------------------------------------------------
+
+    ContactPage Search(ContactFilter f, int limit)
+    {
+        var all = Matching(f);
+        return new(all.Count, all.Take(limit).ToList());
+    }
 
     List<Contact> Matching(ContactFilter f) => _contacts.Where(c =>
         (string.IsNullOrEmpty(f.Search) || new[] { c.Name, c.Number, c.Afm, c.Email, c.Code }

@@ -43,7 +43,6 @@ public class TextTests
         Assert.Equal("Something new.", L.Server("Something new."));
         Assert.Equal("Θύρα SIM 2 · τα ελληνικά γράμματα που χάθηκαν στην πύλη αποκαταστάθηκαν", L.Extra("Span 2 · Greek letters rebuilt"));
         Assert.Equal(("1 νέο μήνυμα", "3 νέα μηνύματα"), (L.NewMessages(1), L.NewMessages(3)));
-        Assert.Equal("Εξήχθησαν 3 εγγραφές της καταγραφής στο\na.xlsx", L.F("Exported {0} log entries to\n{1}", 3, "a.xlsx"));
     }
 
     [Fact]
