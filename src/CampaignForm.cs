@@ -82,7 +82,7 @@ public sealed class CampaignForm : Form
         Controls.Add(middle);
         Controls.Add(buttons);
 
-        _timer.Tick += async (_, _) => await Reload();
+        _timer.Tick += async (_, _) => { _timer.Stop(); await Reload(); };
         Shown += async (_, _) => await Reload();
         FormClosed += (_, _) => _timer.Dispose();
         _title.ForeColor = Theme.Accent;
@@ -109,6 +109,7 @@ public sealed class CampaignForm : Form
         var c = d.Campaign;
         _title.Text = L.CampaignName(c.Name);
         _info.SuspendLayout();
+        foreach (var old in _info.Controls.Cast<Control>().ToArray()) old.Dispose();
         _info.Controls.Clear();
 
         Row("Created:", c.Created);

@@ -22,12 +22,22 @@ public class StartTests
             var list = controls.OfType<ListView>().Single();
             var show = controls.OfType<ComboBox>().Single();
             var search = controls.OfType<TextBox>().Single(t => !t.ReadOnly);
+            var info = controls.OfType<TableLayoutPanel>().Single();
             var poll = new System.Windows.Forms.Timer { Interval = 100 };
             int ticks = 0;
+            Control? before = null;
             poll.Tick += (_, _) =>
             {
                 if (list.Items.Count == 0 && ++ticks < 100) return;
-                poll.Stop();
+                if (before != null)
+                {
+                    // Refresh puts new rows in place of the old ones, which go for good.
+                    if (!before.IsDisposed && ++ticks < 100) return;
+                    poll.Stop();
+                    seen.Add(before.IsDisposed);
+                    form.Close();
+                    return;
+                }
                 seen.Add(list.Items.Count);
                 seen.Add(list.Items[0].ForeColor);
                 show.SelectedIndex = 1;
@@ -36,7 +46,8 @@ public class StartTests
                 search.Text = "αννα";
                 seen.Add(list.Items[0].SubItems[1].Text);
                 seen.Add(list.Items.Count);
-                form.Close();
+                before = info.Controls[0];
+                controls.OfType<Button>().Single(b => b.Text == L.T("Refresh")).PerformClick();
             };
             form.Shown += (_, _) => poll.Start();
             Application.Run(form);
@@ -44,7 +55,7 @@ public class StartTests
         ui.SetApartmentState(ApartmentState.STA);
         ui.Start();
         ui.Join();
-        Assert.Equal([5, SystemColors.GrayText, 0, "Άννα Παπαδοπούλου", 1], seen);
+        Assert.Equal([5, SystemColors.GrayText, 0, "Άννα Παπαδοπούλου", 1, true], seen);
     }
 
     static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
