@@ -15,7 +15,7 @@ public sealed record Contact(
     bool Active, string? FirstSeen,
     string? Code, string? Category, string? Job, string? Brand,
     string? ContactPerson,
-    // ζ5 — ERP λεπτομέρειες
+    // ERP λεπτομέρειες
     string? Email, string? Address, string? City, string? Area,
     string? Zip, string? Salesman, string? ClientGroup,
     bool ErpActive, string? Categ1 = "");
