@@ -6,8 +6,6 @@ namespace SmsMarketer.Desktop;
 /// <summary>One campaign, one dialog: what was sent, to whom, and what failed.</summary>
 public sealed class CampaignForm : Form
 {
-    static readonly Color Bad = Color.FromArgb(198, 40, 40);
-    static readonly Color Accent = Color.FromArgb(0, 121, 107);
     readonly Api _api;
     readonly long _id;
     CampaignDetail? _data;
@@ -113,11 +111,11 @@ public sealed class CampaignForm : Form
         _info.Controls.Clear();
 
         Row("Created:", c.Created);
-        Row("Status:", L.State(c.Status), c.Status == "running" ? Accent : null);
+        Row("Status:", L.State(c.Status), c.Status == "running" ? Theme.Accent : null);
         Row("Started by:", c.CreatedBy.Length > 0 ? c.CreatedBy : "—");
         Row("IP:", c.CreatedIp.Length > 0 ? c.CreatedIp : "—");
         Row("Recipients:", c.Total.ToString());
-        Row("Sent / failed / pending:", $"{c.Sent} / {c.Failed} / {c.Pending}", c.Failed > 0 ? Bad : null);
+        Row("Sent / failed / pending:", $"{c.Sent} / {c.Failed} / {c.Pending}", c.Failed > 0 ? Theme.Danger : null);
 
         _info.ResumeLayout();
         _text.Text = c.Text.Replace("\n", "\r\n");
@@ -149,7 +147,7 @@ public sealed class CampaignForm : Form
         _list.Items.AddRange(shown.Select(r =>
         {
             var item = new ListViewItem(new[] { r.Number, r.Name, L.State(r.Status), r.SentAt, r.Attempts.ToString(), r.Error });
-            item.ForeColor = r.Status == "failed" ? Bad
+            item.ForeColor = r.Status == "failed" ? Theme.Danger
                 : r.Status is "pending" or "cancelled" ? SystemColors.GrayText
                 : SystemColors.WindowText;
             return item;

@@ -8,7 +8,7 @@ public static class Theme
     public static readonly Color Strip = Color.FromArgb(240, 242, 245);
     public static readonly Color Accent = Color.FromArgb(0, 121, 107);
     public static readonly Color Brand = Color.FromArgb(0, 77, 64);
-    static readonly Color Danger = Color.FromArgb(198, 40, 40);
+    public static readonly Color Danger = Color.FromArgb(198, 40, 40);
 
     /// <summary>Styles the buttons under <paramref name="root"/>, scaled for <paramref name="dpi"/>;
     /// a button tagged "danger" is red.</summary>
